@@ -497,7 +497,7 @@ public class FruitCoreScript : MonoBehaviour
 			{
 				// The direction is negated compared with the fly, so the face's forward points
 				// away from the player-camera midpoint.
-				Quaternion faceTarget = Quaternion.LookRotation(-((posPlayer + GameManager.instance.camTransform.position) * 0.5f - faceTransform.position).normalized);
+				Quaternion faceTarget = Quaternion.LookRotation(-((posPlayer + GameManager.instance.playerCamTransform.position) * 0.5f - faceTransform.position).normalized);
 				faceTransform.rotation = Quaternion.Lerp(faceTransform.rotation, faceTarget, 10.0f * Time.deltaTime);
 			}
 		}

@@ -554,7 +554,7 @@ public class PlayerScript : MonoBehaviour {
 				moveDirTarget.z = vInput;
 				// Input becomes camera-relative and then flat. The factor 0.005 makes it a
 				// per-physics-step displacement that FixedUpdate adds with MovePosition.
-				moveDirTarget = GameManager.instance.camTransform.TransformDirection (moveDirTarget);
+				moveDirTarget = GameManager.instance.playerCamTransform.TransformDirection (moveDirTarget);
 				moveDirTarget.y = 0;
 				float _mdF = 0.005f;
 				moveDirTarget.x *= _mdF;

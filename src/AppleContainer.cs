@@ -90,12 +90,11 @@ public class AppleContainer : MonoBehaviour {
             break;
         }
 
-        // The Cur counters start at the requested totals, not at the number actually spawned. A
-        // spawn whose linecast misses still has to be cleared, so the level can never become
-        // clean.
-        flyCountCur = flyCount;
-        plantCountCur = plantCount;
-        babyWormCountCur = babyWormCount;
+        // The Cur counters start at zero and count only the pests that Start really spawns, so a
+        // pest whose linecast misses does not have to be cleared.
+        flyCountCur = 0;
+        plantCountCur = 0;
+        babyWormCountCur = 0;
     }
 
     void Start() {
@@ -115,13 +114,14 @@ public class AppleContainer : MonoBehaviour {
 				RaycastHit plantSearchHit;
 
 				// The first layerMasksCheck surface crossed from the inside sets the spawn point.
-				// When the cast hits nothing, that pest is skipped silently.
+				// When the cast hits nothing, that pest is skipped and not counted.
 				if (Physics.Linecast(plantSearchStart, plantSearchTarget, out plantSearchHit, (int) layerMasksCheck)) {
 					Vector3 plantSpawnPos = plantSearchHit.point;
 					// LookRotation points forward along the normal, and the extra 90° about X
 					// turns the prefab's up axis onto the surface normal.
 					Quaternion plantSpawnRot = Quaternion.LookRotation(plantSearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
 					GameObject plantO = PrefabManager.instance.SpawnPrefab(plantPrefab, plantSpawnPos, plantSpawnRot);
+					plantCountCur++;
 				}
 			}
 		}
@@ -141,6 +141,7 @@ public class AppleContainer : MonoBehaviour {
 					Vector3 flySpawnPos = flySearchHit.point + flySearchHit.normal * 0.0675f;
 					Quaternion flySpawnRot = Quaternion.LookRotation(flySearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
 					GameObject plantO = PrefabManager.instance.SpawnPrefab(flyPrefab, flySpawnPos, flySpawnRot);
+					flyCountCur++;
 				}
 			}
 		}
@@ -159,6 +160,7 @@ public class AppleContainer : MonoBehaviour {
 					Vector3 wormSpawnPos = wormSearchHit.point + wormSearchHit.normal * 0.0675f;
 					Quaternion wormSpawnRot = Quaternion.LookRotation(wormSearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
 					GameObject wormO = PrefabManager.instance.SpawnPrefab(babyWormPrefab, wormSpawnPos, wormSpawnRot);
+					babyWormCountCur++;
 				}
             }
         }

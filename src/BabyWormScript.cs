@@ -84,7 +84,7 @@ public class BabyWormScript : MonoBehaviour {
         
         topTransform = myTransform.Find("top");
         // Both parts are unparented so their rigidbodies move in world space independently of this
-        // object. They are not destroyed along with it.
+        // object. FixedUpdate destroys them along with it.
         topTransform.parent = null;
 
         topRigidbody = topTransform.GetComponent<Rigidbody>();
@@ -366,8 +366,9 @@ public class BabyWormScript : MonoBehaviour {
                     Destroy(myFace.gameObject);
                 }
 
-                // This destroys only the root. The detached top and bottom objects are not
-                // children and stay in the scene.
+                // The detached top and bottom objects are not children, so they go separately.
+                Destroy(topTransform.gameObject);
+                Destroy(bottomTransform.gameObject);
                 Destroy(gameObject);
 
                 GameObject gameODestructParts = PrefabManager.instance.SpawnPrefab(PrefabManager.instance.dustParticles0[3], playerTip, Quaternion.identity);

@@ -9,19 +9,6 @@ public class FruitTests {
 
 	static Vector3 Tangent(Vector3 normal) { return Vector3.Cross(normal, Vector3.right).normalized; }
 
-	static void ClearAllPests() {
-		foreach (FlyScript fly in Live<FlyScript>()) {
-			fly.Catch();
-		}
-		foreach (FruitPlantScript weed in Live<FruitPlantScript>()) {
-			weed.Remove();
-		}
-		foreach (BabyWormScript worm in Live<BabyWormScript>()) {
-			worm.GetSucked();
-		}
-		Frames(60);
-	}
-
 	[Fact]
 	public void TheAppleShowsAloneWithItsPestsOnTheSurfaceAndHoldsThePlayer() {
 		Fruit(0);

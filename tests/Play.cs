@@ -60,4 +60,17 @@ static class Play {
 			Frames(1);
 		}
 	}
+
+	public static void ClearAllPests() {
+		foreach (FlyScript fly in Live<FlyScript>()) {
+			fly.Catch();
+		}
+		foreach (FruitPlantScript weed in Live<FruitPlantScript>()) {
+			weed.Remove();
+		}
+		foreach (BabyWormScript worm in Live<BabyWormScript>()) {
+			worm.GetSucked();
+		}
+		Frames(60);
+	}
 }

@@ -6,8 +6,8 @@ using UnityEngine.SceneManagement;
 /// </summary>
 public class TransitionScript : MonoBehaviour {
 
-	[HideInInspector]public float fadeTarget;
-	[HideInInspector]public float fadeCur;
+	private float fadeTarget;
+	private float fadeCur;
 	private float fadeSpeed;
 
 	private bool loadScene;

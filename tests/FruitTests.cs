@@ -19,8 +19,14 @@ public class FruitTests {
 		Assert.All(Live<FruitPlantScript>(), w => Assert.Equal(Scenes.fruitRadius, w.transform.position.magnitude, 3));
 		Assert.All(Live<FlyScript>(), f => Assert.Equal(Scenes.fruitRadius + 0.0675f, f.transform.position.magnitude, 2));
 
+		// The flies bob and flap by themselves.
+		Transform fly = Live<FlyScript>()[0].transform, wing = fly.Find("base").Find("wings").Find("wingL");
+		Vector3 flyStart = fly.position;
+		Quaternion wingStart = wing.localRotation;
 		Vector3 start = Player.transform.position;
 		Frames(60, KeyCode.UpArrow);
+		Assert.NotEqual(flyStart, fly.position);
+		Assert.NotEqual(wingStart, wing.localRotation);
 		Assert.True(Vector3.Distance(start, Player.transform.position) > 0.03f);
 		Assert.Equal(Scenes.fruitRadius + 0.02f, Player.transform.position.magnitude, 2);
 		Assert.True(Vector3.Angle(Player.transform.up, Player.transform.position) < 10f);

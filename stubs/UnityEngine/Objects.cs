@@ -82,9 +82,9 @@ namespace UnityEngine {
 		}
 
 		static object Remap(object value, Dictionary<Object, Object> map) {
-			Object o = value as Object;
-			if (!ReferenceEquals(o, null) && map.ContainsKey(o)) {
-				return map[o];
+			Object o = value as Object, copy;
+			if (!ReferenceEquals(o, null) && map.TryGetValue(o, out copy)) {
+				return copy;
 			}
 			Array a = value as Array;
 			if (a != null) {

@@ -23,18 +23,13 @@ namespace UnityEngine {
 			inFrame = true;
 			for (int i = 0; i < objects.Count; i++) {
 				foreach (MonoBehaviour b in Behaviours(objects[i], false)) {
-					if (!b.awoken) {
-						b.awoken = true;
-						Call(b, "Awake");
-					}
+					Wake(b);
 				}
 			}
+			// A Start may make new objects: they wake here before their own Start.
 			for (int i = 0; i < objects.Count; i++) {
 				foreach (MonoBehaviour b in Behaviours(objects[i], false)) {
-					if (!b.awoken) {
-						b.awoken = true;
-						Call(b, "Awake");
-					}
+					Wake(b);
 					if (b.enabled && !b.started && b.gameObject.live) {
 						b.started = true;
 						Call(b, "Start");
@@ -90,6 +85,13 @@ namespace UnityEngine {
 				((Component)o).gameObject.components.Remove((Component)o);
 			}
 			o.destroyed = true;
+		}
+
+		static void Wake(MonoBehaviour b) {
+			if (!b.awoken) {
+				b.awoken = true;
+				Call(b, "Awake");
+			}
 		}
 
 		static IEnumerable<MonoBehaviour> Behaviours(GameObject go, bool started) {

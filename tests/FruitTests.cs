@@ -33,6 +33,25 @@ public class FruitTests {
 	}
 
 	[Fact]
+	public void WithNoKeyHeldThePlayerStaysWhereItStoppedOnTheFruit() {
+		Fruit(1);
+		KeyCode[][] walk = { new[] { KeyCode.UpArrow }, new[] { KeyCode.RightArrow }, new[] { KeyCode.DownArrow, KeyCode.LeftArrow },
+			new[] { KeyCode.UpArrow, KeyCode.RightArrow }, new[] { KeyCode.LeftArrow } };
+		foreach (KeyCode[] keys in walk) {
+			Frames(100, keys);
+		}
+		// The walk eases out first.
+		Frames(20);
+		Vector3 stopped = Player.transform.position;
+		float farthest = 0f;
+		for (int i = 0; i < 200; i++) {
+			Frames(1);
+			farthest = Mathf.Clamp(Vector3.Distance(stopped, Player.transform.position), farthest, 1f);
+		}
+		Assert.True(farthest < 0.001f, "slid " + farthest);
+	}
+
+	[Fact]
 	public void SwingingTheNetAtAFlyCatchesIt() {
 		// The orange has a single fly.
 		Fruit(1);

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: sphere and box colliders, line and ray casts, and rigidbodies
-// that fall, are pushed out of the colliders without a body and report their first contact.
+// that fall, are pushed out of the colliders without a body, with static friction, and report
+// their first contact.
 // Boxes stay axis-aligned; sizes are in world units.
 using System;
 using System.Collections.Generic;
@@ -185,7 +186,13 @@ namespace UnityEngine {
 				float depth;
 				if (other.gameObject != gameObject && other.Penetration(position, sphere.radius, out normal, out depth)) {
 					position += normal * depth;
-					velocity -= normal * Math.Min(0f, Vector3.Dot(velocity, normal));
+					float push = Math.Min(0f, Vector3.Dot(velocity, normal));
+					velocity -= normal * push;
+					// Static friction of 0.6: what is left after a push into the surface slides along it,
+					// and stops where it is small against that push.
+					if (velocity.magnitude <= -0.6f * push) {
+						velocity = Vector3.zero;
+					}
 					touching.Add(other);
 					entered |= contacts == null || !contacts.Contains(other);
 				}

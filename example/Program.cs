@@ -2,7 +2,8 @@
 // the frames and prints what a player would see.
 //   dotnet run --project example [--end] [--final]
 // Each line is one step, "<frames> [key ...]": those keys (KeyCode names) are held for that many
-// frames, then let go (one more frame); a line with only a number waits that many frames.
+// frames, then let go (one more frame); a line with only a number waits that many frames. A line
+// without a number, or with a key name that is not a KeyCode, is skipped.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -18,6 +19,11 @@ public static class Program {
 			string[] parts = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			int frames;
 			if (parts.Length == 0 || !int.TryParse(parts[0], out frames)) {
+				continue;
+			}
+			string unknown = parts.Skip(1).FirstOrDefault(key => !Enum.TryParse<KeyCode>(key, out _));
+			if (unknown != null) {
+				Console.Error.WriteLine("not a key: " + unknown + "; the line is skipped");
 				continue;
 			}
 			int sounds = AudioSource.played.Count, reports = Social.reported.Count, loads = SceneManager.loadedScenes.Count;

@@ -87,6 +87,7 @@ public static class Scenes {
 		GameObject gameO = new GameObject("gameManager");
 		GameManager game = gameO.AddComponent<GameManager>();
 		game.globalTransition = gameO.AddComponent<TransitionScript>();
+		game.backgroundTransform = new GameObject("background").transform;
 		return game;
 	}
 

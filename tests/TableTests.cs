@@ -121,6 +121,8 @@ public class TableTests {
 		Player.transform.position += new Vector3(0.3f, 0f, 0f);
 		Frames(60);
 		Assert.InRange(GameManager.instance.playerCamTransform.position.x - camStart.x, 0.29f, 0.31f);
+		Vector3 camForward = GameManager.instance.playerCamTransform.forward;
+		Assert.True(Vector3.Angle(GameManager.instance.backgroundTransform.forward, new Vector3(camForward.x, 0f, camForward.z)) < 1f);
 	}
 
 	[Fact]

@@ -97,7 +97,7 @@ public static class Scenes {
 		Make("head", playerO.transform, new Vector3(0f, 0.03f, 0f));
 		Rigidbody body = playerO.AddComponent<Rigidbody>();
 		// Light enough that the jump's impulses lift it; on the fruit its pull is weaker than gravity.
-		body.mass = inApple ? 0.1f : 0.03f;
+		body.mass = inApple ? 0.1f : 0.02f;
 		body.useGravity = !inApple;
 		Sphere(playerO, 0.02f, playerLayer);
 		player.inApple = inApple;

@@ -87,7 +87,7 @@ public class FruitTests {
 		Fruit(0);
 		Frames(20);
 		Vector3[] wormStarts = Live<BabyWormScript>().Select(w => w.topTransform.position).ToArray();
-		Frames(100);
+		Frames(300);
 		Assert.All(Live<BabyWormScript>(), (w, i) => Assert.True(Vector3.Distance(wormStarts[i], w.topTransform.position) > 0.02f));
 		// The worm that stands furthest from the others.
 		BabyWormScript worm = Live<BabyWormScript>().OrderBy(w => -Live<BabyWormScript>().Where(o => o != w).Min(o => Vector3.Distance(o.topTransform.position, w.topTransform.position))).First();

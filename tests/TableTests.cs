@@ -71,16 +71,14 @@ public class TableTests {
 	}
 
 	[Fact]
-	public void JumpingAgainstTheOrangeSticksAndLoadsTheFruitAfterTheFade() {
+	public void JumpingPressedUnderTheMelonSticksAndLoadsTheFruitAfterTheFade() {
 		NewGame();
-		Transform orange = GameManager.instance.fruitTransforms[1];
-		Player.transform.position = orange.position + new Vector3(0f, 0f, 0.12f);
-		Player.transform.position = new Vector3(Player.transform.position.x, 0.02f, Player.transform.position.z);
-		Frames(40, KeyCode.UpArrow);
-		Frames(1, KeyCode.UpArrow, KeyCode.Z);
-		Frames(10, KeyCode.UpArrow);
+		Frames(1);
+		Frames(90, KeyCode.UpArrow, KeyCode.RightArrow);
+		Frames(1, KeyCode.UpArrow, KeyCode.RightArrow, KeyCode.Z);
+		Frames(10);
 		Assert.True(Player.stuckToFruit);
-		Assert.Equal(1, SetupManager.instance.curFruitIndex);
+		Assert.Equal(2, SetupManager.instance.curFruitIndex);
 		Assert.Equal("main", SceneManager.activeSceneName);
 		Frames(80);
 		Assert.Equal("fruit", SceneManager.activeSceneName);

@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: sphere and box colliders, line and ray casts, and rigidbodies
-// that fall, are pushed out of the colliders without a body, with static friction, and report
+// that fall, are pushed out of the colliders without a body, with friction, and report
 // their first contact.
 // Boxes stay axis-aligned; sizes are in world units.
 using System;
@@ -188,11 +188,10 @@ namespace UnityEngine {
 					position += normal * depth;
 					float push = Math.Min(0f, Vector3.Dot(velocity, normal));
 					velocity -= normal * push;
-					// Static friction of 0.6: what is left after a push into the surface slides along it,
-					// and stops where it is small against that push.
-					if (velocity.magnitude <= -0.6f * push) {
-						velocity = Vector3.zero;
-					}
+					// Friction of 0.6: the sliding along the surface loses 0.6 times that push, and stops
+					// where it is less.
+					float slide = velocity.magnitude;
+					velocity = slide <= -0.6f * push ? Vector3.zero : velocity * (1f + 0.6f * push / slide);
 					touching.Add(other);
 					entered |= contacts == null || !contacts.Contains(other);
 				}

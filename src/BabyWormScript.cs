@@ -358,8 +358,8 @@ public class BabyWormScript : MonoBehaviour {
             float destroyDist = 0.01f;
 
             if (suckedDist <= destroyDist) {
-                // Decremented once, because Destroy takes effect this frame and FixedUpdate will
-                // not run again for this object.
+                // Decremented once: Destroy waits for the end of the frame, so the script is
+                // turned off below, and a later physics step of this frame does not run it again.
                 AppleContainer.instance.babyWormCountCur--;
 
                 if (myFace != null && myFace.gameObject != null) {
@@ -370,6 +370,7 @@ public class BabyWormScript : MonoBehaviour {
                 Destroy(topTransform.gameObject);
                 Destroy(bottomTransform.gameObject);
                 Destroy(gameObject);
+                enabled = false;
 
                 GameObject gameODestructParts = PrefabManager.instance.SpawnPrefab(PrefabManager.instance.dustParticles0[3], playerTip, Quaternion.identity);
 

@@ -103,7 +103,9 @@ public class CameraScript : MonoBehaviour {
             maskAScaleOriginal = maskA.localScale;
         }
 
-        GameManager.instance.cameraScript = this;
+        if (GameManager.instance != null) {
+            GameManager.instance.cameraScript = this;
+        }
     }
 
     void Update() {
@@ -238,9 +240,6 @@ public class CameraScript : MonoBehaviour {
     }
 
     void SmoothCamMethod() {
-        // This resets the value that OccludeRay raised to 10. The faster follow therefore never
-        // applies, because it is overwritten before the Lerp.
-        smooth = 6f;
         myTransform.position = Vector3.Lerp(myTransform.position, camPosition, Time.deltaTime * smooth);
     }
 
@@ -249,6 +248,8 @@ public class CameraScript : MonoBehaviour {
     }
 
     void OccludeRay(ref Vector3 targetFollow) {
+        // The follow speed starts at 6 each step, and an occluder below raises it to 10.
+        smooth = 6f;
         RaycastHit wallHit = new RaycastHit();
 
         Debug.DrawLine(targetFollow, camMask, Color.red);

@@ -120,6 +120,9 @@ public class FlyScript : MonoBehaviour
     		{
     			Destroy(myGameObject);
     		}
+    		// Destroy waits for the end of the frame. Turning the script off keeps a later physics
+    		// step of the same frame from catching the fly again.
+    		enabled = false;
 
     		if(AppleContainer.instance != null)
     		{

@@ -451,9 +451,8 @@ public class FruitCoreScript : MonoBehaviour
 					//Scale down if blinking
 					float spd = doBlink ? 20.0f : 10.0f;
 					eyeScaleTarget[kk] = doBlink ? eyeScaleBlink[kk] : eyeScaleOriginal[kk];
-					// Vector3.Lerp clamps t to 0..1, so spd values above 1 set the scale straight
-					// to the target each frame.
-					eyeScaleCur[kk] = Vector3.Lerp(eyeScaleCur[kk], eyeScaleTarget[kk], spd);
+					// The eyes close twice as fast as they open.
+					eyeScaleCur[kk] = Vector3.Lerp(eyeScaleCur[kk], eyeScaleTarget[kk], spd * Time.deltaTime);
 					eyeTransforms[kk].localScale = eyeScaleCur[kk];
 				}
 			}
@@ -503,7 +502,7 @@ public class FruitCoreScript : MonoBehaviour
 		}
 
 		//Atmosphere move up and down
-		topAdd.x += Mathf.Sin(Time.time * 0.75f) * 0.001f;
+		topAdd.y += Mathf.Sin(Time.time * 0.75f) * 0.001f;
 
 		//Move hat
 		if(topTransform != null)

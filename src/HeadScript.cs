@@ -138,9 +138,8 @@ public class HeadScript : MonoBehaviour
 					//Scale down if blinking
 					float spd = doBlink ? 20.0f : 10.0f;
 					eyeScaleTarget[kk] = doBlink ? eyeScaleBlink[kk] : eyeScaleOriginal[kk];
-					// Vector3.Lerp clamps t to 0..1, so spd values above 1 set the scale straight
-					// to the target each frame.
-					eyeScaleCur[kk] = Vector3.Lerp(eyeScaleCur[kk], eyeScaleTarget[kk], spd);
+					// The eyes close twice as fast as they open.
+					eyeScaleCur[kk] = Vector3.Lerp(eyeScaleCur[kk], eyeScaleTarget[kk], spd * Time.deltaTime);
 					eyeTransforms[kk].localScale = eyeScaleCur[kk];
 				}
 			}

@@ -318,6 +318,8 @@ public class PlayerScript : MonoBehaviour {
 					stofzuigerTipPosTarget = myTransform.position;
 					stofzuigerTipPosCur = stofzuigerTipPosTarget;
 					stofzuigerTipPosAdd = Vector3.zero;
+					// A vacuum still held stops here; it starts again if X is held on the vacuum.
+					stofzuigerParticleSystem.emissionRate = 0;
 
 					AudioManager.instance.PlaySound (
 						toolAudioSource,
@@ -644,6 +646,9 @@ public class PlayerScript : MonoBehaviour {
 
 					SetupManager.instance.justCleaned = false;
 					stuckToFruit = true;
+					// The tools stop while stuck, so a vacuum still held is let go here.
+					stofzuigerVolTarget = 0;
+					stofzuigerParticleSystem.emissionRate = 0;
 					// The collider's tag picks the fruit index: apple 0, orange 1, melon 2. Other
 					// tags leave curFruitIndex as it was.
 					switch(_fruitHit.transform.tag){

@@ -135,7 +135,7 @@ public class TableTests {
 			Frames(1);
 			eyeLeast = Mathf.Clamp(head.eyeContainer.Find("eyeL").localScale.y, 0f, eyeLeast);
 		}
-		Assert.Equal(0.25f, eyeLeast, 3);
+		Assert.InRange(eyeLeast, 0.26f, 0.3f);
 		Assert.True(Vector3.Dot(head.transform.forward, Player.transform.position - head.transform.position) < 0f, "faces away");
 		Assert.NotEqual(headRot, head.transform.rotation);
 		Assert.NotEqual(plantRot, plant.rotation);

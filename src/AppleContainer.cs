@@ -115,7 +115,7 @@ public class AppleContainer : MonoBehaviour {
 
 				// The first layerMasksCheck surface crossed from the inside sets the spawn point.
 				// When the cast hits nothing, that pest is skipped and not counted.
-				if (Physics.Linecast(plantSearchStart, plantSearchTarget, out plantSearchHit, (int) layerMasksCheck)) {
+				if (Physics.Linecast(plantSearchStart, plantSearchTarget, out plantSearchHit, layerMasksCheck)) {
 					Vector3 plantSpawnPos = plantSearchHit.point;
 					// LookRotation points forward along the normal, and the extra 90° about X
 					// turns the prefab's up axis onto the surface normal.
@@ -136,7 +136,7 @@ public class AppleContainer : MonoBehaviour {
 
 				RaycastHit flySearchHit;
 
-				if (Physics.Linecast(flySearchStart, flySearchTarget, out flySearchHit, (int) layerMasksCheck)) {
+				if (Physics.Linecast(flySearchStart, flySearchTarget, out flySearchHit, layerMasksCheck)) {
 					// Lifted 0.0675 along the normal so the fly does not spawn inside the surface.
 					Vector3 flySpawnPos = flySearchHit.point + flySearchHit.normal * 0.0675f;
 					Quaternion flySpawnRot = Quaternion.LookRotation(flySearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
@@ -156,7 +156,7 @@ public class AppleContainer : MonoBehaviour {
 
 				RaycastHit wormSearchHit;
 
-				if (Physics.Linecast(wormSearchStart, wormSearchTarget, out wormSearchHit, (int) layerMasksCheck)) {
+				if (Physics.Linecast(wormSearchStart, wormSearchTarget, out wormSearchHit, layerMasksCheck)) {
 					Vector3 wormSpawnPos = wormSearchHit.point + wormSearchHit.normal * 0.0675f;
 					Quaternion wormSpawnRot = Quaternion.LookRotation(wormSearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
 					GameObject wormO = PrefabManager.instance.SpawnPrefab(babyWormPrefab, wormSpawnPos, wormSpawnRot);

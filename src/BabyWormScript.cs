@@ -160,7 +160,7 @@ public class BabyWormScript : MonoBehaviour {
                         moveBackToCenter = true;
                         // The int overload of Random.Range excludes the max, so the duration is
                         // 280 to 319 frames.
-                        moveBackToCenterDur = Mathf.RoundToInt((float) Random.Range(moveBackToCenterDurMin, moveBackToCenterDurMax));
+                        moveBackToCenterDur = Mathf.RoundToInt(Random.Range(moveBackToCenterDurMin, moveBackToCenterDurMax));
                         moveBackToCenterCounter = 0;
 
                         globalMoveDir = -globalMoveDir;
@@ -182,7 +182,7 @@ public class BabyWormScript : MonoBehaviour {
 
                 RaycastHit topSurfaceSearchHit;
 
-                if (Physics.Linecast(topSurfaceSearchStart, topSurfaceSearchTarget, out topSurfaceSearchHit, (int) collideLayerMask)) {
+                if (Physics.Linecast(topSurfaceSearchStart, topSurfaceSearchTarget, out topSurfaceSearchHit, collideLayerMask)) {
                     topSurfaceDir = -topSurfaceSearchHit.normal;
                     // Gravity is tied to the surface normal, so each part sticks to whatever
                     // surface lies below it rather than falling toward world down.
@@ -213,7 +213,7 @@ public class BabyWormScript : MonoBehaviour {
 
                     // A 0.01-long probe through the part's origin. The jump fires only on the
                     // frame the part goes from airborne to touching.
-                    if (Physics.Linecast(groundedSearchStart, groundedSearchTarget, (int) collideLayerMask)) {
+                    if (Physics.Linecast(groundedSearchStart, groundedSearchTarget, collideLayerMask)) {
                         if (!topGrounded) {
                             // Part 1 is the top. InitJump acts only when partTurn matches, so
                             // landings that come out of turn are ignored.
@@ -236,7 +236,7 @@ public class BabyWormScript : MonoBehaviour {
 
                 RaycastHit bottomSurfaceSearchHit;
 
-                if (Physics.Linecast(bottomSurfaceSearchStart, bottomSurfaceSearchTarget, out bottomSurfaceSearchHit, (int) collideLayerMask)) {
+                if (Physics.Linecast(bottomSurfaceSearchStart, bottomSurfaceSearchTarget, out bottomSurfaceSearchHit, collideLayerMask)) {
                     bottomSurfaceDir = -bottomSurfaceSearchHit.normal;
                     bottomGravity = -(bottomSurfaceDir * 1f);
                     bottomMainTargetRot = Quaternion.LookRotation(bottomSurfaceDir);
@@ -259,7 +259,7 @@ public class BabyWormScript : MonoBehaviour {
                     Vector3 groundedSearchTarget = bottomTransform.position;
                     groundedSearchTarget += bottomTransform.up * -(groundedSearchBoxSize);
 
-                    if (Physics.Linecast(groundedSearchStart, groundedSearchTarget, (int) collideLayerMask)) {
+                    if (Physics.Linecast(groundedSearchStart, groundedSearchTarget, collideLayerMask)) {
                         if (!bottomGrounded) {
                             InitJump(jumpForce, 0);
 

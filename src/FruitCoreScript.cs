@@ -287,7 +287,7 @@ public class FruitCoreScript : MonoBehaviour
 								SetupManager.instance.coinsToCollect += 1;
 
 								//Unlock Achievments
-								switch ((SetupManager.instance.curFruitIndex))
+								switch (SetupManager.instance.curFruitIndex)
 								{
 									case 0: AchievementHelper.UnlockAchievement("ACHIEVEMENT_APPLE"); break;
 									case 1: AchievementHelper.UnlockAchievement("ACHIEVEMENT_ORANGE"); break;
@@ -347,15 +347,15 @@ public class FruitCoreScript : MonoBehaviour
 			if(flyTextText != null)
 			{
 				// A counter shows blank once it reaches zero, and also while quitting.
-				flyTextText.text = (AppleContainer.instance.flyCountCur > 0 && !GameManager.instance.quitTriggered) ? (AppleContainer.instance.flyCountCur).ToString() : "";
+				flyTextText.text = (AppleContainer.instance.flyCountCur > 0 && !GameManager.instance.quitTriggered) ? AppleContainer.instance.flyCountCur.ToString() : "";
 			}
 			if(plantTextText != null)
 			{
-				plantTextText.text = (AppleContainer.instance.plantCountCur > 0 && !GameManager.instance.quitTriggered) ? (AppleContainer.instance.plantCountCur).ToString() : "";
+				plantTextText.text = (AppleContainer.instance.plantCountCur > 0 && !GameManager.instance.quitTriggered) ? AppleContainer.instance.plantCountCur.ToString() : "";
 			}
 			if(wormTextText != null)
 			{
-				wormTextText.text = (AppleContainer.instance.babyWormCountCur > 0 && !GameManager.instance.quitTriggered) ? (AppleContainer.instance.babyWormCountCur).ToString() : "";
+				wormTextText.text = (AppleContainer.instance.babyWormCountCur > 0 && !GameManager.instance.quitTriggered) ? AppleContainer.instance.babyWormCountCur.ToString() : "";
 			}
 		}
 
@@ -399,7 +399,7 @@ public class FruitCoreScript : MonoBehaviour
 		}
 
 		//Turn textRawImage off
-		textRawImage.enabled = (!GameManager.instance.quitTriggered && !(goBack) && (showTextCounter >= showTextDur || (AppleContainer.instance.clean == true && !(hideUICounter < hideUIDur)))) ? true : false;
+		textRawImage.enabled = !GameManager.instance.quitTriggered && !goBack && (showTextCounter >= showTextDur || (AppleContainer.instance.clean == true && !(hideUICounter < hideUIDur)));
 
 		//Track the head with the UI
 		Vector3 textVec = topCur;

@@ -675,9 +675,9 @@ public class PlayerScript : MonoBehaviour {
 					for(int i = 0; i < 3; i++) {
 						Vector3 _dpPos = myTransform.position;
 						float _dpF = 0.025f;
-						_dpPos.x += UnityEngine.Random.Range (-_dpF, _dpF);
-						_dpPos.y += UnityEngine.Random.Range (-_dpF, _dpF);
-						_dpPos.z += UnityEngine.Random.Range (-_dpF, _dpF);
+						_dpPos.x += Random.Range (-_dpF, _dpF);
+						_dpPos.y += Random.Range (-_dpF, _dpF);
+						_dpPos.z += Random.Range (-_dpF, _dpF);
 						PrefabManager.instance.SpawnPrefab (
 							PrefabManager.instance.dustParticles0 [3],
 							_dpPos,
@@ -1055,7 +1055,7 @@ public class PlayerScript : MonoBehaviour {
 					schaarPosTarget = _sbPos;
 					// During a cut the scissors sit further forward. The offset shrinks by 0.001
 					// per frame, from 0.0475 down to 0.0275 when the cut ends.
-					float _schaarFwdAdd = 0.0275f + (float)(schaarKnipDur - schaarKnipCounter) * 0.001f;
+					float _schaarFwdAdd = 0.0275f + (schaarKnipDur - schaarKnipCounter) * 0.001f;
 					schaarPosTarget += myTransform.forward * _schaarFwdAdd;
 					schaarPosAdd = BasicFunctions.SpringVector (
 						schaarPosAdd,

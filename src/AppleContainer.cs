@@ -120,7 +120,7 @@ public class AppleContainer : MonoBehaviour {
 					// LookRotation points forward along the normal, and the extra 90° about X
 					// turns the prefab's up axis onto the surface normal.
 					Quaternion plantSpawnRot = Quaternion.LookRotation(plantSearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
-					GameObject plantO = PrefabManager.instance.SpawnPrefab(plantPrefab, plantSpawnPos, plantSpawnRot);
+					PrefabManager.instance.SpawnPrefab(plantPrefab, plantSpawnPos, plantSpawnRot);
 					plantCountCur++;
 				}
 			}
@@ -140,7 +140,7 @@ public class AppleContainer : MonoBehaviour {
 					// Lifted 0.0675 along the normal so the fly does not spawn inside the surface.
 					Vector3 flySpawnPos = flySearchHit.point + flySearchHit.normal * 0.0675f;
 					Quaternion flySpawnRot = Quaternion.LookRotation(flySearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
-					GameObject plantO = PrefabManager.instance.SpawnPrefab(flyPrefab, flySpawnPos, flySpawnRot);
+					PrefabManager.instance.SpawnPrefab(flyPrefab, flySpawnPos, flySpawnRot);
 					flyCountCur++;
 				}
 			}
@@ -159,7 +159,7 @@ public class AppleContainer : MonoBehaviour {
 				if (Physics.Linecast(wormSearchStart, wormSearchTarget, out wormSearchHit, layerMasksCheck)) {
 					Vector3 wormSpawnPos = wormSearchHit.point + wormSearchHit.normal * 0.0675f;
 					Quaternion wormSpawnRot = Quaternion.LookRotation(wormSearchHit.normal) * Quaternion.Euler(90f, 0f, 0f);
-					GameObject wormO = PrefabManager.instance.SpawnPrefab(babyWormPrefab, wormSpawnPos, wormSpawnRot);
+					PrefabManager.instance.SpawnPrefab(babyWormPrefab, wormSpawnPos, wormSpawnRot);
 					babyWormCountCur++;
 				}
             }

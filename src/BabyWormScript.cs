@@ -372,7 +372,7 @@ public class BabyWormScript : MonoBehaviour {
                 Destroy(gameObject);
                 enabled = false;
 
-                GameObject gameODestructParts = PrefabManager.instance.SpawnPrefab(PrefabManager.instance.dustParticles0[3], playerTip, Quaternion.identity);
+                PrefabManager.instance.SpawnPrefab(PrefabManager.instance.dustParticles0[3], playerTip, Quaternion.identity);
 
                 AudioManager.instance.PlaySound(GameManager.instance.popSource, AudioManager.instance.pop0, 1.1f, 1.2f, 0.35f, 0.375f);
             }

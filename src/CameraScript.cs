@@ -200,8 +200,7 @@ public class CameraScript : MonoBehaviour {
             SmoothCamMethod();
 
 
-            Vector3 camPos = camPosition;
-            Vector3 globalTop = camPos;
+            Vector3 globalTop;
             
             if (playerFollow.inApple) {
                 // Weights the player twice against the core; 0.33 slightly shrinks the sum rather
@@ -212,11 +211,9 @@ public class CameraScript : MonoBehaviour {
                 globalTop = (playerFollow.myRefTransform.position + GameManager.instance.fruitTransforms[0].position + GameManager.instance.fruitTransforms[1].position + GameManager.instance.fruitTransforms[2].position) * 0.25f;
             }
 
-            Vector3 dir = (globalTop - camPos).normalized;
+            Vector3 dir = (globalTop - camPosition).normalized;
             
-            float zRot = 0f;
-
-            myTransform.rotation = Quaternion.LookRotation(dir) * Quaternion.Euler(zRot, angularRot * 5f, 0f);
+            myTransform.rotation = Quaternion.LookRotation(dir) * Quaternion.Euler(0f, angularRot * 5f, 0f);
             
             // Wraps only once, and only when the angle is above 360, so 360 itself stays as is.
             if (rotateAround > 360) {
@@ -250,7 +247,7 @@ public class CameraScript : MonoBehaviour {
     void OccludeRay(ref Vector3 targetFollow) {
         // The follow speed starts at 6 each step, and an occluder below raises it to 10.
         smooth = 6f;
-        RaycastHit wallHit = new RaycastHit();
+        RaycastHit wallHit;
 
         Debug.DrawLine(targetFollow, camMask, Color.red);
 

@@ -87,10 +87,9 @@ public class FlyScript : MonoBehaviour
 			myTransform.position = posCur;
 
 			//Keep looking at the player
-			Vector3 targVec = myTransform.position;
 			// The fly aims at the midpoint between the player and the camera. The extra 180
 			// degrees turn makes the model's back face away from that point.
-			Quaternion targRot = Quaternion.LookRotation(((GameManager.instance.playerTransform.position + GameManager.instance.playerCamTransform.position) * 0.5f - targVec).normalized) * Quaternion.Euler(0, 180, 0);
+			Quaternion targRot = Quaternion.LookRotation(((GameManager.instance.playerTransform.position + GameManager.instance.playerCamTransform.position) * 0.5f - myTransform.position).normalized) * Quaternion.Euler(0, 180, 0);
 			myTransform.rotation = Quaternion.Lerp(myTransform.rotation, targRot, 10.0f * Time.deltaTime);
 
 			//Rotate wings

@@ -512,10 +512,9 @@ public class FruitCoreScript : MonoBehaviour
 			topTransform.position = topCur;
 
 			//Angle based on base position
-			Vector3 posBase = topCur;
 			// Orientation comes from the line between the hat and the base. The Euler offset
 			// aligns the model's axis with that line.
-			Quaternion rotTop = Quaternion.LookRotation((baseTransform.position - posBase).normalized, myTransform.forward) * Quaternion.Euler(-90, 180, 0);
+			Quaternion rotTop = Quaternion.LookRotation((baseTransform.position - topCur).normalized, myTransform.forward) * Quaternion.Euler(-90, 180, 0);
 			topTransform.rotation = Quaternion.Lerp(topTransform.rotation, rotTop, 10.0f * Time.deltaTime);
 		}
 	}

@@ -105,8 +105,7 @@ public class FruitPlantScript : MonoBehaviour
 				topTransform.position = topCur;
 
 				//Angle based on base position
-				Vector3 posBase = topCur;
-				Quaternion rotTop = Quaternion.LookRotation((baseTransform.position - posBase).normalized, myTransform.forward) * Quaternion.Euler(90, 0, 0);
+				Quaternion rotTop = Quaternion.LookRotation((baseTransform.position - topCur).normalized, myTransform.forward) * Quaternion.Euler(90, 0, 0);
 				topTransform.rotation = Quaternion.Lerp(topTransform.rotation, rotTop, 10.0f * Time.deltaTime);
 			}
 		}

@@ -711,18 +711,16 @@ public class PlayerScript : MonoBehaviour {
 
 			//movement
 			if (myRigidbody != null && !inApple) {
-				Vector3 _mdF = moveDir;
-				myRigidbody.MovePosition (myRigidbody.position + _mdF);
+				myRigidbody.MovePosition (myRigidbody.position + moveDir);
 			} else {
 				myTransform.Translate (moveDir * Time.deltaTime, Space.World);
 			}
 
 			//apple movement
 			if (inApple) {
-				float _mF = 1;
 				// On fruit the input is turned into a tangent by crossing it with surfaceDir. This
 				// keeps the motion along the surface. Then the slide push is added.
-				moveDirTarget = Vector3.Cross (surfaceDir, myTransform.InverseTransformDirection (myTransform.right * vInput + myTransform.forward * -hInput)) * (0.125f * _mF);
+				moveDirTarget = Vector3.Cross (surfaceDir, myTransform.InverseTransformDirection (myTransform.right * vInput + myTransform.forward * -hInput)) * 0.125f;
 				moveDirTarget += slideDirection;
 				moveDir = Vector3.Lerp (moveDir, moveDirTarget, 10f * Time.deltaTime);
 
@@ -1013,8 +1011,7 @@ public class PlayerScript : MonoBehaviour {
 						netLine.SetPosition (0, _nlUp);
 						netLine.SetPosition (1, _nlDwn);
 
-						Vector3 _tT = _nlUp;
-						Vector3 _tF = (_nlDwn - _tT).normalized;
+						Vector3 _tF = (_nlDwn - _nlUp).normalized;
 						if (_tF.magnitude > 0) {
 							Quaternion _tR = Quaternion.LookRotation (_tF, myTransform.right) * Quaternion.Euler (0, 0, 90);
 							if (!isGrounded || netSwing) {
@@ -1072,8 +1069,7 @@ public class PlayerScript : MonoBehaviour {
 					}
 					schaarTransform.position = schaarPosCur;
 
-					Vector3 _sT = schaarPosCur;
-					Vector3 _sF = (_sbPos - _sT).normalized;
+					Vector3 _sF = (_sbPos - schaarPosCur).normalized;
 					if (_sF.magnitude > 0) {
 						Quaternion _sR = Quaternion.LookRotation (_sF, myTransform.right) * Quaternion.Euler (0, 0, 90);
 						if (!isGrounded || netSwing) {
@@ -1200,8 +1196,7 @@ public class PlayerScript : MonoBehaviour {
 				// velocity, which pulls the body onto the fruit rather than along world down.
 				myGravity = -(surfaceDir * 1);
 
-				Vector3 _up = surfaceDir;
- 				mainTargetRot = Quaternion.LookRotation (_up);
+				mainTargetRot = Quaternion.LookRotation (surfaceDir);
 			}
 		}
 	}

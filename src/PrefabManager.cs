@@ -16,7 +16,6 @@ public class PrefabManager : MonoBehaviour {
 	}
 
 	public GameObject SpawnPrefab (GameObject _prefab, Vector3 _pos, Quaternion _rot) {
-		GameObject _o = Instantiate (_prefab, _pos, _rot);
-		return _o;
+		return Instantiate (_prefab, _pos, _rot);
 	}
 }

@@ -151,12 +151,12 @@ public class BabyWormScript : MonoBehaviour {
                 }
             } else {
                 if (topGrounded) {
-                    float angleCheckRad = 0.1375f;
+                    float heightCheckMax = 0.1375f;
 
-                    // This tests world height, not an angle. Once the bottom part rises to y ≥
-                    // 0.1375 while the top is grounded, the worm reverses its heading for 280 to
-                    // 319 Update frames and then picks a new random direction.
-                    if (bottomTransform.position.y >= angleCheckRad) {
+                    // Once the bottom part rises to world height y ≥ 0.1375 while the top is
+                    // grounded, the worm reverses its heading for 280 to 319 Update frames and then
+                    // picks a new random direction.
+                    if (bottomTransform.position.y >= heightCheckMax) {
                         moveBackToCenter = true;
                         // The int overload of Random.Range excludes the max, so the duration is
                         // 280 to 319 frames.

@@ -166,10 +166,10 @@ public class CameraScript : MonoBehaviour {
             }
 
             // After clearing, the mask moves eight times slower, a gentle widening to scale 12.5.
-            float clean = AppleContainer.instance.clean ? 0.125f : 1f;
+            float cleanFac = AppleContainer.instance.clean ? 0.125f : 1f;
 
-            maskFocusPointCur = Vector3.Lerp(maskFocusPointCur, maskFocusPointTarget, 2.5f * clean * Time.deltaTime);
-            maskScaleFacCur = Mathf.Lerp(maskScaleFacCur, maskScaleFacTarget, 2.5f * clean * 0.5f * Time.deltaTime);
+            maskFocusPointCur = Vector3.Lerp(maskFocusPointCur, maskFocusPointTarget, 2.5f * cleanFac * Time.deltaTime);
+            maskScaleFacCur = Mathf.Lerp(maskScaleFacCur, maskScaleFacTarget, 2.5f * cleanFac * 0.5f * Time.deltaTime);
             
             maskA.localScale = maskAScaleOriginal * maskScaleFacCur;
         }
@@ -226,11 +226,11 @@ public class CameraScript : MonoBehaviour {
 
         //background
         if (GameManager.instance != null && GameManager.instance.backgroundTransform != null) {
-            Vector3 downPos = GameManager.instance.playerCamTransform.position;
-            Vector3 looPos = downPos + GameManager.instance.playerCamTransform.forward;
-            looPos.y = downPos.y;
+            Vector3 camPos = GameManager.instance.playerCamTransform.position;
+            Vector3 lookPos = camPos + GameManager.instance.playerCamTransform.forward;
+            lookPos.y = camPos.y;
 
-            Vector3 dir = (looPos - downPos).normalized;
+            Vector3 dir = (lookPos - camPos).normalized;
 
             GameManager.instance.backgroundTransform.rotation =  Quaternion.LookRotation(dir);
         }
